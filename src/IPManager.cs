@@ -46,3 +46,9 @@ public class IPManager
         return output;
     }
 }
+
+public enum ADDRESSFAM
+{
+    IPv4,
+    IPv6
+}
