@@ -25,11 +25,23 @@ public class PopUpGestion : MonoBehaviour
 
     private void Update()
     {
-
+        if (wait)
+        {
+            TimeCount -= Time.deltaTime;
+            if (TimeCount <= 0)
+            {
+                PopUp.gameObject.SetActive(false);
+                wait = false;
+                TimeCount = 2;
+            }
+        }
     }
 
     public static void MissingBeam()
     {
+        PopUp.gameObject.SetActive(true);
+        TextPopUp.text = "Il manque une poutre";
+        wait = true;
     }
 
     public static void LotOfBeam()

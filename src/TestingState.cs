@@ -45,8 +45,8 @@ public class TestingState : PlayerState
         UIManager.Instance.SetScoreVisible(true);
         enterTime = Time.time;
         UIManager.Instance.SetScore(0);
-        UIManager.Instance.RefreshConstraints(testTerrain);
         testTerrain.SetActive(true);
+        UIManager.Instance.RefreshConstraints(testTerrain);
         BuildHelper.playing = true;
         winPoseP = testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.position;
         winPoseR = testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.rotation;

@@ -210,6 +210,7 @@ public class UIManager : MonoBehaviour
 
     private void Import()
     {
+        NewScene(nameFile.text);
     }
     
     
@@ -263,6 +264,7 @@ public class UIManager : MonoBehaviour
         });
         
         levelSelect.onClick.AddListener(()=> {Import();});
+        importButton.onClick.AddListener(()=> {Import();});
         save.onClick.AddListener(()=> {Saving();});
 
         dosButton.onClick.AddListener(() =>
@@ -607,6 +609,9 @@ public class UIManager : MonoBehaviour
 
     public static void ResetValuesActual()
     {
+        actualBeam = 0;
+        actualWall = 0;
+        actualCable = 0;
     }
 
     public void ToggleTime()

@@ -267,7 +267,7 @@ public class WorldSaver : MonoBehaviour
 
     void InstantiateWall(WallData wd, Dictionary<int, GameObject> oldToNew)     //Function to instantiate walls
     {
-        GameObject wall = BuildHelper.Instance().BuildWall(wd.corners);     //Loads from the prefab
+        GameObject wall = wd.corners.Length == 3 ? BuildHelper.Instance().BuildWallTriangle(wd.corners) : BuildHelper.Instance().BuildWall(wd.corners);     //Loads from the prefab
         wall.transform.localPosition = wd.lpos;     //Applies the correct data
         wall.transform.rotation = wd.rot;
         wall.transform.localScale = wd.lscal * 0.985f;
