@@ -251,5 +251,6 @@ public class CameraHandler : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        cam = GetComponent<Camera>();
     }
 }

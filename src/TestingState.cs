@@ -38,6 +38,7 @@ public class TestingState : PlayerState
 
         testTerrain = Object.Instantiate(trueTerrain);
         ggrid.SetActive(false);
+        testTerrain.SetActive(true);
         SetAllKinematic(false);
 
         RegisterTerrainParameters();
@@ -45,7 +46,6 @@ public class TestingState : PlayerState
         UIManager.Instance.SetScoreVisible(true);
         enterTime = Time.time;
         UIManager.Instance.SetScore(0);
-        testTerrain.SetActive(true);
         UIManager.Instance.RefreshConstraints(testTerrain);
         BuildHelper.playing = true;
         winPoseP = testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.position;

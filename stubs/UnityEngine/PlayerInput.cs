@@ -178,6 +178,10 @@ namespace UnityEngine
                 bool frozen = rb && (rb.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition;
                 Debug.Log(c.tag + " " + c.name + " " + c.transform.position + " bounds " + min + " " + max + (frozen ? " frozen" : ""));
             }
+            foreach (var camera in Widgets<Camera>())
+            {
+                Debug.Log("Camera " + camera.transform.position + " looking " + camera.transform.forward);
+            }
             foreach (var t in Widgets<Text>())
             {
                 Debug.Log("Text " + t.name + ": " + t.text);
