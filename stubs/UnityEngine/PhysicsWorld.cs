@@ -17,21 +17,11 @@ namespace UnityEngine
         private static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
         private static HashSet<(int, int)> touching = new HashSet<(int, int)>();
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            var centre = new[] { position };
-            var found = new List<Collider>();
-            foreach (var s in Shapes(false))
-            {
-                if (s.Overlaps(position - Vector3.one * radius, position + Vector3.one * radius) && (s.triangles == null
-                    ? Gjk.Distance(centre, s.points, out _, out _) <= radius + s.margin
-                    : s.Triangles().Any(t => Gjk.Distance(centre, t, out _, out _) <= radius)))
-                {
-                    found.Add(s.collider);
-                }
-            }
-            return found.ToArray();
-        }
+        public static Collider[] OverlapSphere(Vector3 position, float radius) => Shapes(false)
+            .Where(s => s.Overlaps(position - Vector3.one * radius, position + Vector3.one * radius) && (s.triangles == null
+                ? Gjk.Distance(new[] { position }, s.points, out _, out _) <= radius + s.margin
+                : s.Triangles().Any(t => Gjk.Distance(new[] { position }, t, out _, out _) <= radius)))
+            .Select(s => s.collider).ToArray();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity);
 
@@ -56,17 +46,9 @@ namespace UnityEngine
 
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
         {
-            if (!a || !b)
+            if (a && b)
             {
-                return;
-            }
-            if (ignore)
-            {
-                ignored.Add(Key(a, b));
-            }
-            else
-            {
-                ignored.Remove(Key(a, b));
+                _ = ignore ? ignored.Add(Key(a, b)) : ignored.Remove(Key(a, b));
             }
         }
 
@@ -82,30 +64,14 @@ namespace UnityEngine
             touching.Clear();
         }
 
-        private static (int, int) Key(Collider a, Collider b)
-        {
-            int x = a.GetInstanceID(), y = b.GetInstanceID();
-            return x < y ? (x, y) : (y, x);
-        }
+        private static (int, int) Key(Collider a, Collider b) =>
+            (System.Math.Min(a.GetInstanceID(), b.GetInstanceID()), System.Math.Max(a.GetInstanceID(), b.GetInstanceID()));
 
         // The shapes of the colliders the scene has now; for contacts, only the solid ones on a Rigidbody.
-        private static List<Shape> Shapes(bool contact)
-        {
-            var shapes = new List<Shape>();
-            foreach (var go in UnityPlayer.objects.Where(o => o.Live))
-            {
-                foreach (var c in go.components.OfType<Collider>().Where(c => c && c.enabled))
-                {
-                    var body = contact && !c.isTrigger ? c.attachedRigidbody : null;
-                    if ((!contact || body) && Shape.Of(c, contact) is Shape s)
-                    {
-                        s.body = body;
-                        shapes.Add(s);
-                    }
-                }
-            }
-            return shapes;
-        }
+        private static List<Shape> Shapes(bool contact) => UnityPlayer.objects.Where(o => o.Live)
+            .SelectMany(o => o.components.OfType<Collider>())
+            .Where(c => c && c.enabled && (!contact || !c.isTrigger && c.attachedRigidbody))
+            .Select(c => Shape.Of(c, contact)).Where(s => s != null).ToList();
 
         // The pairs that start to touch this step get OnCollisionEnter on both sides, once all are found.
         private static void Contacts()
@@ -164,66 +130,41 @@ namespace UnityEngine
             }
         }
 
-        // Bodies linked by joints fall as one group, unless one of the group is kinematic or frozen in place.
+        // Bodies linked by joints fall as one group, at their mean velocity, unless one is kinematic or frozen in place.
         private static void Fall()
         {
             var bodies = UnityPlayer.objects.Where(o => o.Live).Select(o => o.GetComponent<Rigidbody>()).Where(r => r).ToList();
-            var index = new Dictionary<Rigidbody, int>();
-            for (int i = 0; i < bodies.Count; i++)
-            {
-                index[bodies[i]] = i;
-            }
-            var root = Enumerable.Range(0, bodies.Count).ToArray();
-            int Find(int i) => root[i] == i ? i : root[i] = Find(root[i]);
+            var root = bodies.ToDictionary(b => b, b => b);
+            Rigidbody Find(Rigidbody b) => root[b] == b ? b : root[b] = Find(root[b]);
             foreach (var body in bodies)
             {
-                foreach (var joint in body.GetComponents<Joint>())
+                foreach (var joint in body.GetComponents<Joint>().Where(j => j.connectedBody && root.ContainsKey(j.connectedBody)))
                 {
-                    if (joint.connectedBody && index.TryGetValue(joint.connectedBody, out int other))
-                    {
-                        root[Find(index[body])] = Find(other);
-                    }
+                    root[Find(body)] = Find(joint.connectedBody);
                 }
             }
-            int n = bodies.Count;
-            var still = new bool[n];
-            var falls = new bool[n];
-            var momentum = new Vector3[n];
-            var sum = new Vector3[n];
-            var mass = new float[n];
-            var count = new int[n];
-            for (int i = 0; i < n; i++)
+            var moves = new List<(Transform transform, Vector3 target)>();
+            foreach (var group in bodies.GroupBy(Find))
             {
-                var b = bodies[i];
-                int r = Find(i);
-                still[r] |= b.isKinematic || (b.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition;
-                falls[r] |= b.useGravity;
-                momentum[r] += b.velocity * b.mass;
-                mass[r] += b.mass;
-                sum[r] += b.velocity;
-                count[r]++;
-            }
-            var moves = new List<(Rigidbody body, Vector3 target, int depth)>();
-            for (int i = 0; i < n; i++)
-            {
-                int r = Find(i);
-                var v = still[r] ? Vector3.zero : (mass[r] > 0 ? momentum[r] / mass[r] : sum[r] / count[r]) + (falls[r] ? gravity * Time.fixedDeltaTime : Vector3.zero);
-                bodies[i].velocity = v;
-                if (v.sqrMagnitude > 0)
+                var still = group.Any(b => b.isKinematic || (b.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition);
+                var v = still ? Vector3.zero : group.Aggregate(Vector3.zero, (sum, b) => sum + b.velocity) / group.Count()
+                    + (group.Any(b => b.useGravity) ? gravity * Time.fixedDeltaTime : Vector3.zero);
+                foreach (var body in group)
                 {
-                    int depth = 0;
-                    for (var t = bodies[i].transform; t.parent != null; t = t.parent)
+                    body.velocity = v;
+                    if (v.sqrMagnitude > 0)
                     {
-                        depth++;
+                        moves.Add((body.transform, body.transform.position + v * Time.fixedDeltaTime));
                     }
-                    moves.Add((bodies[i], bodies[i].transform.position + v * Time.fixedDeltaTime, depth));
                 }
             }
             // By world position, parents first: a body whose parent moved is then already where it should be.
-            foreach (var (body, target, _) in moves.OrderBy(m => m.depth))
+            foreach (var (transform, target) in moves.OrderBy(m => Depth(m.transform)))
             {
-                body.transform.position = target;
+                transform.position = target;
             }
         }
+
+        private static int Depth(Transform t) => t.parent == null ? 0 : 1 + Depth(t.parent);
     }
 }

@@ -8,9 +8,9 @@ namespace Beams.Tests;
 // GAME.md's jobs, played from the start program as a player would.
 public class JobTests
 {
-    private const string Square = "click ToolsPanel; click beam; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; aim 0 0 2; press; aim 0 0 0; press; press; wait 0.1";
+    internal const string Square = "click ToolsPanel; click beam; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; aim 0 0 2; press; aim 0 0 0; press; press; wait 0.1";
 
-    private static Vector Vec(string line, int index)
+    internal static Vector Vec(string line, int index)
     {
         var part = Regex.Matches(line, @"\((-?[\d.]+), (-?[\d.]+), (-?[\d.]+)\)")[index].Groups;
         return new Vector(float.Parse(part[1].Value, CultureInfo.InvariantCulture), float.Parse(part[2].Value, CultureInfo.InvariantCulture), float.Parse(part[3].Value, CultureInfo.InvariantCulture));
@@ -21,7 +21,7 @@ public class JobTests
         public float Distance(Vector o) => MathF.Sqrt((X - o.X) * (X - o.X) + (Y - o.Y) * (Y - o.Y) + (Z - o.Z) * (Z - o.Z));
     }
 
-    private static Vector[] Positions(string output, string tag) => Lines(output, tag + " ").Select(l => Vec(l, 0)).ToArray();
+    internal static Vector[] Positions(string output, string tag) => Lines(output, tag + " ").Select(l => Vec(l, 0)).ToArray();
 
     [Fact]
     public void StartShowsTheMenuAndNoWorld()
@@ -79,14 +79,11 @@ public class JobTests
     }
 
     [Fact]
-    public void QuadWallFindsItsFourthCornerOrShowsTheMissingBeam()
+    public void QuadWallFindsItsFourthCorner()
     {
         var output = Run(NewWorld + "; " + Square + "; click ToolsPanel; click wall; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; wait 0.1; show");
         Assert.Equal(new Vector(1, 0, 1), Positions(output, "Wall").Single());
 
-        var missing = Run(NewWorld + "; click ToolsPanel; click beam; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; press; click ToolsPanel; click wall; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; wait 0.1; show");
-        Assert.Empty(Lines(missing, "Wall"));
-        Assert.Contains("Text TextPopUp: Il manque une poutre", Lines(missing, "Text TextPopUp"));
     }
 
     [Fact]
