@@ -8,13 +8,8 @@ using System.Text;
 
 public static class Program
 {
-    public static int Main(string[] args)
+    public static void Main(string[] args)
     {
-        if (args.Length > 0 && !File.Exists(args[0]))
-        {
-            Console.Error.WriteLine("No file " + args[0]);
-            return 1;
-        }
         string world = args.Length > 0 ? File.ReadAllText(args[0]) : "";
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:8079/");
@@ -52,7 +47,6 @@ public static class Program
             {
                 context.Response.StatusCode = 404;
             }
-            Console.WriteLine(request.HttpMethod + " " + request.Url.AbsolutePath + " " + context.Response.StatusCode);
             byte[] bytes = Encoding.UTF8.GetBytes(answer);
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -36,7 +36,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public string tag { get => tagValue; set => tagValue = value; }
-        public int layer { get; set; }
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -55,8 +54,6 @@ namespace UnityEngine
         }
 
         internal bool Live => !destroyed && activeInHierarchy && InScene;
-
-        public bool CompareTag(string t) => tagValue == t;
 
         public void SetActive(bool value)
         {
@@ -177,14 +174,13 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public string tag { get => owner.tag; set => owner.tag = value; }
+        public string tag { get => owner.tag; }
         public override string name { get => owner.name; set => owner.name = value; }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
-        public bool CompareTag(string t) => owner.CompareTag(t);
 
         internal override void DestroyNow()
         {
@@ -196,8 +192,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-
-        public bool isActiveAndEnabled => enabled && owner.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -215,10 +209,6 @@ namespace UnityEngine
             }
             return coroutine;
         }
-
-        public void StopAllCoroutines() => UnityPlayer.coroutines.RemoveAll(c => c.owner == this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction
@@ -226,10 +216,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 
@@ -243,19 +229,9 @@ namespace UnityEngine
         }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset()
-        {
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        public virtual bool isDone { get; internal set; }
+        public virtual bool isDone { get; }
     }
 
     // A coroutine waits a frame on null or a number, the next physics step on WaitForFixedUpdate, game time on

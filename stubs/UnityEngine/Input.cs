@@ -5,11 +5,7 @@ namespace UnityEngine
 {
     public enum TouchPhase
     {
-        Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled,
     }
 
     public struct Touch

@@ -15,8 +15,6 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
     }
 }
 
@@ -46,7 +44,7 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
         public string method { get; set; }
-        public int timeout { get; set; }
+        public int timeout { get; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
@@ -60,8 +58,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri, method = "GET" };
 
         public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest { url = uri, method = "PUT", content = new ByteArrayContent(bodyData) };
-
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
 
         public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest { url = uri, method = "POST", content = new FormUrlEncodedContent(formData.fields) };
 

@@ -44,8 +44,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && this == null;
 
-        public override string ToString() => name + " (" + GetType().FullName + ")";
-
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
         public static bool operator ==(Object a, Object b)
@@ -65,8 +63,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Destroy(Object obj, float t) => Destroy(obj);
-
         public static void DestroyImmediate(Object obj)
         {
             if (obj)
@@ -83,8 +79,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Copy(original, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Copy(original, parent);
-
-        public static Object Instantiate(Object original) => Copy(original, null);
 
         private static Object Copy(Object original, Transform parent)
         {

@@ -47,22 +47,11 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
-        FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
         FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126,
     }
 
     public enum RigidbodyInterpolation
     {
-        None,
-        Interpolate,
         Extrapolate,
     }
 
@@ -75,7 +64,7 @@ namespace UnityEngine
         public RigidbodyConstraints constraints;
         public RigidbodyInterpolation interpolation;
 
-        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Vector3 position { get => transform.position; }
     }
 
     public class Joint : Component
@@ -94,9 +83,7 @@ namespace UnityEngine
 
     public enum ConfigurableJointMotion
     {
-        Locked,
         Limited,
-        Free,
     }
 
     [Serializable]
@@ -126,8 +113,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
         public GameObject gameObject => collider ? collider.gameObject : null;
-        public Transform transform => collider ? collider.transform : null;
-        public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
     }
 
     public struct RaycastHit
@@ -136,6 +121,5 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider ? collider.transform : null;
     }
 }

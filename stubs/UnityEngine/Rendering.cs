@@ -10,12 +10,6 @@ namespace UnityEngine
         public float fieldOfView = 60;
         public float orthographicSize = 5;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000;
-        public bool orthographic;
-
-        public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         private float Tan => Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 
@@ -62,8 +56,6 @@ namespace UnityEngine
         }
 
         public void SetTextureScale(string property, Vector2 scale) => textureScales[property] = scale;
-
-        public Vector2 GetTextureScale(string property) => textureScales.TryGetValue(property, out var s) ? s : Vector2.one;
     }
 
     public class Sprite : Object
@@ -87,13 +79,11 @@ namespace UnityEngine
         public Mesh mesh
         {
             get => sharedMesh ? sharedMesh : sharedMesh = new Mesh();
-            set => sharedMesh = value;
         }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         [NonSerialized]
         private bool instanced;
@@ -129,9 +119,7 @@ namespace UnityEngine
 
     public enum ParticleSystemSimulationSpace
     {
-        Local,
         World,
-        Custom,
     }
 
     public class ParticleSystem : Component
@@ -142,7 +130,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
-        public int particleCount => live.Count;
         public float startLifetime = 5;
         public float startSpeed = 5;
         public ParticleSystemSimulationSpace simulationSpace;
@@ -150,8 +137,6 @@ namespace UnityEngine
         public float rateOverTime = 10;
 
         public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
 
         public void Emit(int count)
         {

@@ -28,9 +28,7 @@ namespace UnityEngine
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
-        public Transform parent { get => parentTransform; set => SetParent(value, true); }
-        public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
+        public Transform parent { get => parentTransform; }
 
         public Vector3 position
         {
@@ -46,10 +44,7 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform == null ? m_LocalScale : Vector3.Scale(parentTransform.lossyScale, m_LocalScale);
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Transform GetChild(int index) => children[index];
 
@@ -67,10 +62,6 @@ namespace UnityEngine
             return Divide(Quaternion.Inverse(m_LocalRotation) * (inParent - m_LocalPosition), m_LocalScale);
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -85,8 +76,6 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             if (relativeTo == Space.Self)
@@ -98,8 +87,6 @@ namespace UnityEngine
                 rotation = Quaternion.Euler(eulers) * rotation;
             }
         }
-
-        public void LookAt(Transform target) => LookAt(target.position);
 
         public void LookAt(Vector3 worldPosition)
         {
@@ -149,6 +136,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
-        public Vector2 sizeDelta;
     }
 }

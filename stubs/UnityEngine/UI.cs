@@ -19,8 +19,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => runtime.Add(call);
 
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
-
         public void RemoveAllListeners() => runtime.Clear();
 
         public void Invoke()
@@ -91,7 +89,6 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public bool interactable = true;
     }
 
     public class Button : Selectable
@@ -128,8 +125,5 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float value;
-        public float minValue;
-        public float maxValue = 1;
     }
 }

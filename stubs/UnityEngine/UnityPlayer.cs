@@ -183,7 +183,6 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         LinuxPlayer,
-        WindowsPlayer,
         WebGLPlayer,
     }
 
@@ -205,15 +204,9 @@ namespace UnityEngine
 
         public static void LogError(object message) => output.WriteLine(message);
 
-        public static void LogWarning(object message) => output.WriteLine(message);
-
         public static void LogException(Exception e) => output.WriteLine(e.GetType().Name + ": " + e.Message);
 
         public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }
     }
