@@ -42,13 +42,11 @@ namespace UnityEngine
             return hit;
         }
 
-        public static void IgnoreCollision(Collider a, Collider b) => IgnoreCollision(a, b, true);
-
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
+        public static void IgnoreCollision(Collider a, Collider b)
         {
             if (a && b)
             {
-                _ = ignore ? ignored.Add(Key(a, b)) : ignored.Remove(Key(a, b));
+                ignored.Add(Key(a, b));
             }
         }
 

@@ -102,7 +102,6 @@ namespace UnityEngine
                 case "pinch":
                     Pinch(0, 0, 0);
                     Pinch(F(w[1]), F(w[2]), F(w[3]));
-                    Pinch(F(w[1]), F(w[2]), F(w[3]));
                     break;
                 case "wait":
                     for (int i = 0; i < F(w[1]) / FrameTime - 0.5f; i++)
