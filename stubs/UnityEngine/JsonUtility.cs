@@ -1,7 +1,6 @@
 // Stand-in for Unity's JsonUtility, handed to System.Text.Json: Unity's format, fields only.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
@@ -12,21 +11,18 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions Compact = Options(false), Pretty = Options(true);
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? Pretty : Compact);
-        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, Compact);
-
-        static JsonSerializerOptions Options(bool indented) => new JsonSerializerOptions
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions
         {
-            WriteIndented = indented,
             NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
             TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { UseFields } },
         };
 
-        // Unity's serializer: fields only (public or [SerializeField], whichever name the attribute class has, never static/const/readonly/[NonSerialized]), base class first, objects made without a constructor.
+        public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
+
+        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, options);
+
+        // Unity's serializer: fields only (public or [SerializeField], never static, readonly or [NonSerialized]), base class
+        // first, objects made without a constructor.
         static void UseFields(JsonTypeInfo info)
         {
             if (info.Kind != JsonTypeInfoKind.Object)
@@ -45,7 +41,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.CustomAttributes.Any(a => a.AttributeType.FullName is "UnityEngine.SerializeField" or "UnityEngine.SerializeFieldAttribute"))
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))
                         || !Serializable(f.FieldType) || !names.Add(f.Name))
                     {
                         continue;
