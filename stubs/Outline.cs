@@ -1,4 +1,4 @@
-// Stand-in for the bought outline effect : a Behaviour that holds its colour and draws nothing.
+// Stand-in for the bought outline effect: a Behaviour that holds its colour and draws nothing.
 using UnityEngine;
 
 public class Outline : MonoBehaviour
