@@ -41,8 +41,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))
-                        || !Serializable(f.FieldType) || !names.Add(f.Name))
+                    if (!Object.Serialised(f) || !Serializable(f.FieldType) || !names.Add(f.Name))
                     {
                         continue;
                     }

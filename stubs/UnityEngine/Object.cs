@@ -141,15 +141,17 @@ namespace UnityEngine
             return copy;
         }
 
-        // Unity's serialisation rule: public or [SerializeField] instance fields, not [NonSerialized].
+        // Unity's serialisation rule: public or [SerializeField] instance fields, not readonly nor [NonSerialized].
+        internal static bool Serialised(FieldInfo field) =>
+            !field.IsNotSerialized && !field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(SerializeField)));
+
         internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (var type = from.GetType(); type != null && type != typeof(Object); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || field.IsInitOnly || !(field.IsPublic || field.IsDefined(typeof(SerializeField)))
-                        || !Serialisable(field.FieldType))
+                    if (!Serialised(field) || !Serialisable(field.FieldType))
                     {
                         continue;
                     }
@@ -165,7 +167,7 @@ namespace UnityEngine
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsNotSerialized && !field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(SerializeField))) && field.GetValue(component) == null)
+                    if (Serialised(field) && field.GetValue(component) == null)
                     {
                         field.SetValue(component, Empty(field.FieldType));
                     }

@@ -50,6 +50,13 @@ namespace UnityEngine
             }
         }
 
+        // The collider's world box, axis-aligned.
+        internal static (Vector3, Vector3) Bounds(Collider c)
+        {
+            var s = Shape.Of(c, false);
+            return s == null ? (c.transform.position, c.transform.position) : (s.min, s.max);
+        }
+
         internal static void Step()
         {
             Contacts();

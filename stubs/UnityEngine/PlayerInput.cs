@@ -68,7 +68,7 @@ namespace UnityEngine
                     Frame();
                     break;
                 case "aim":
-                    var camera = objects.Where(o => o.Live).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c);
+                    var camera = Widgets<Camera>().First();
                     var screen = camera.WorldToScreenPoint(new Vector3(F(w[1]), F(w[2]), F(w[3])));
                     Input.mousePosition = new Vector3(screen.x, screen.y, 0);
                     Frame();
@@ -141,38 +141,11 @@ namespace UnityEngine
             Frame();
         }
 
-        // The collider's world box, axis-aligned.
-        private static (Vector3, Vector3) Bounds(Collider c)
-        {
-            var t = c.transform;
-            var s = t.lossyScale;
-            switch (c)
-            {
-                case SphereCollider sphere:
-                    var r = sphere.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)) * Vector3.one;
-                    return (t.TransformPoint(sphere.center) - r, t.TransformPoint(sphere.center) + r);
-                case BoxCollider box:
-                    var half = Vector3.zero;
-                    for (int i = 0; i < 3; i++)
-                    {
-                        var axis = Vector3.zero;
-                        axis[i] = 1;
-                        var a = t.rotation * axis * Mathf.Abs(box.size[i] * s[i] / 2);
-                        half += new Vector3(Mathf.Abs(a.x), Mathf.Abs(a.y), Mathf.Abs(a.z));
-                    }
-                    return (t.TransformPoint(box.center) - half, t.TransformPoint(box.center) + half);
-                default:
-                    var mesh = c.GetComponent<MeshFilter>()?.sharedMesh;
-                    var points = mesh ? mesh.vertices.Select(t.TransformPoint).ToArray() : new[] { t.position };
-                    return (points.Aggregate(Vector3.Min), points.Aggregate(Vector3.Max));
-            }
-        }
-
         private static void Show()
         {
             foreach (var c in Widgets<Collider>().Where(c => c.enabled))
             {
-                var (min, max) = Bounds(c);
+                var (min, max) = Physics.Bounds(c);
                 var rb = c.attachedRigidbody;
                 bool frozen = rb && (rb.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition;
                 Debug.Log(c.tag + " " + c.name + " " + c.transform.position + " bounds " + min + " " + max + (frozen ? " frozen" : ""));
