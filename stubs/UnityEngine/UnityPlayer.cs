@@ -60,10 +60,18 @@ namespace UnityEngine
             }
         }
 
-        private static IEnumerable<MonoBehaviour> Running()
+        // A message to each enabled behaviour on an active object, checked again before each call: one may change another.
+        private static void SendAll(string message, bool started)
         {
             behaviours.RemoveAll(b => b.destroyed);
-            return behaviours.Where(b => b.enabled && b.gameObject.Live).ToArray();
+            foreach (var b in behaviours.ToArray())
+            {
+                if (b.started == started && b && b.enabled && b.gameObject.Live)
+                {
+                    b.started = true;
+                    Send(b, message);
+                }
+            }
         }
 
         public static void Frame()
@@ -71,60 +79,32 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += FrameTime;
-            foreach (var b in Running())
-            {
-                if (!b.started && b && b.enabled && b.gameObject.Live)
-                {
-                    b.started = true;
-                    Send(b, "Start");
-                }
-            }
+            SendAll("Start", false);
             for (int steps = 0; Time.fixedDeltaTime > 0 && Time.fixedTime + Time.fixedDeltaTime <= Time.time && steps < 20; steps++)
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 var frameDelta = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                foreach (var b in Running())
-                {
-                    if (b.started && b && b.enabled && b.gameObject.Live)
-                    {
-                        Send(b, "FixedUpdate");
-                    }
-                }
+                SendAll("FixedUpdate", true);
                 Physics.Step();
                 Time.deltaTime = frameDelta;
-                foreach (var c in coroutines.ToArray())
+                foreach (var c in coroutines)
                 {
-                    if (c.waitsFixed)
-                    {
-                        c.waitsFixed = false;
-                    }
+                    c.waitsFixed = false;
                 }
                 RunCoroutines();
             }
-            foreach (var b in Running())
-            {
-                if (b.started && b && b.enabled && b.gameObject.Live)
-                {
-                    Send(b, "Update");
-                }
-            }
+            SendAll("Update", true);
             RunCoroutines();
             foreach (var o in toDestroy.ToArray())
             {
-                DestroyNowIfLive(o);
+                if (o)
+                {
+                    o.DestroyNow();
+                }
             }
             toDestroy.Clear();
             Input.EndFrame();
-        }
-
-        private static void DestroyNowIfLive(Object o)
-        {
-            if (o)
-            {
-                o.DestroyNow();
-            }
         }
 
         private static void RunCoroutines()
@@ -160,7 +140,7 @@ namespace UnityEngine
             toDestroy.Clear();
             coroutines.Clear();
             quit = false;
-            Time.time = Time.fixedTime = Time.unscaledTime = Time.deltaTime = 0;
+            Time.time = Time.fixedTime = Time.deltaTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
             Time.fixedDeltaTime = 0.02f;
@@ -172,7 +152,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
