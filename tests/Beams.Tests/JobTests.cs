@@ -10,6 +10,9 @@ public class JobTests
 {
     internal const string Square = "click ToolsPanel; click beam; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; aim 0 0 2; press; aim 0 0 0; press; press; wait 0.1";
 
+    // The wall tool on three corners of that square.
+    internal const string WallTool = "click ToolsPanel; click wall; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press";
+
     internal static Vector Vec(string line, int index)
     {
         var part = Regex.Matches(line, @"\((-?[\d.]+), (-?[\d.]+), (-?[\d.]+)\)")[index].Groups;
@@ -81,9 +84,8 @@ public class JobTests
     [Fact]
     public void QuadWallFindsItsFourthCorner()
     {
-        var output = Run(NewWorld + "; " + Square + "; click ToolsPanel; click wall; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; wait 0.1; show");
+        var output = Run(NewWorld + "; " + Square + "; " + WallTool + "; wait 0.1; show");
         Assert.Equal(new Vector(1, 0, 1), Positions(output, "Wall").Single());
-
     }
 
     [Fact]
@@ -98,7 +100,7 @@ public class JobTests
     [Fact]
     public void BombDeletesAPartAndTheWallThatLosesItsBeam()
     {
-        var output = Run(NewWorld + "; " + Square + "; click ToolsPanel; click wall; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; wait 0.1; click ToolsPanel; click bomb; aim 1 0 0; press; wait 0.1; show");
+        var output = Run(NewWorld + "; " + Square + "; " + WallTool + "; wait 0.1; click ToolsPanel; click bomb; aim 1 0 0; press; wait 0.1; show");
         Assert.Equal(3, Lines(output, "Beam ").Length);
         Assert.Empty(Lines(output, "Wall"));
         Assert.Contains("Text TextPopUp: Il manque une poutre", Lines(output, "Text TextPopUp"));

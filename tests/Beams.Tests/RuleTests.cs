@@ -26,7 +26,7 @@ public class RuleTests
         Assert.Empty(Lines(cable, "Cable"));
         Assert.Single(Lines(cable, "Beam "));
 
-        var walls = Run(NewWorld + "; " + Square + "; click ToolsPanel; click wall; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; wait 0.1; click ToolsPanel; click wall; aim 2 0 2; press; aim 0 0 2; press; aim 0 0 0; press; wait 0.3; show");
+        var walls = Run(NewWorld + "; " + Square + "; " + WallTool + "; wait 0.1; click ToolsPanel; click wall; aim 2 0 2; press; aim 0 0 2; press; aim 0 0 0; press; wait 0.3; show");
         Assert.Single(Lines(walls, "Wall"));
         Assert.Equal(4, Lines(walls, "Beam ").Length);
     }
@@ -62,7 +62,7 @@ public class RuleTests
     [Fact]
     public void PopUpShowsAMissingBeamThenCloses()
     {
-        var output = Run(NewWorld + "; " + Beam + "; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; press; click ToolsPanel; click wall; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; show; wait 2; show");
+        var output = Run(NewWorld + "; " + Beam + "; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; press; " + WallTool + "; show; wait 2; show");
         var shows = output.Split("Camera");
         Assert.Empty(Lines(output, "Wall"));
         Assert.Contains("Text TextPopUp: Il manque une poutre", Lines(shows[1], "Text TextPopUp"));
