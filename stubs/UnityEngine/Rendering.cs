@@ -1,7 +1,9 @@
 // Stand-in for Unity's rendering side: the camera's projections (a 1280 x 720 screen), and renderers, meshes,
-// materials, sprites, wind zones and particle systems that hold the values given to them and draw nothing.
+// materials, sprites, wind zones and particle systems that hold the values given to them and draw nothing; the wind
+// zones push the particles of world-space systems, as Unity's particle external forces do.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -115,10 +117,24 @@ namespace UnityEngine
     public class WindZone : Component
     {
         public float windMain;
+
+        // At each physics step, each active zone pushes the particles of the active systems simulated in world space.
+        internal static void Blow()
+        {
+            var live = UnityPlayer.objects.Where(o => o.Live).SelectMany(o => o.components).ToArray();
+            foreach (var zone in live.OfType<WindZone>())
+            {
+                foreach (var system in live.OfType<ParticleSystem>().Where(p => p.simulationSpace == ParticleSystemSimulationSpace.World))
+                {
+                    system.Push(zone.transform.forward * zone.windMain * Time.fixedDeltaTime);
+                }
+            }
+        }
     }
 
     public enum ParticleSystemSimulationSpace
     {
+        Local,
         World,
     }
 
@@ -151,6 +167,16 @@ namespace UnityEngine
             int n = Math.Min(particles.Length, live.Count);
             live.CopyTo(0, particles, 0, n);
             return n;
+        }
+
+        internal void Push(Vector3 push)
+        {
+            for (int i = 0; i < live.Count; i++)
+            {
+                var particle = live[i];
+                particle.velocity += push;
+                live[i] = particle;
+            }
         }
 
         public void SetParticles(Particle[] particles, int size)

@@ -1,6 +1,6 @@
-// Stand-in for Unity's player: the frame loop (Start, FixedUpdate and the physics step, Update, coroutines, then the
-// end-of-frame destroys), 60 frames a second of game time, and the statics that the player keeps (Time, Application,
-// Debug, RenderSettings).
+// Stand-in for Unity's player: the frame loop (Start, FixedUpdate, the wind and the physics step, Update, coroutines,
+// then the end-of-frame destroys), 60 frames a second of game time, and the statics that the player keeps (Time,
+// Application, Debug, RenderSettings).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -86,6 +86,7 @@ namespace UnityEngine
                 var frameDelta = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 SendAll("FixedUpdate", true);
+                WindZone.Blow();
                 Physics.Step();
                 Time.deltaTime = frameDelta;
                 foreach (var c in coroutines)

@@ -32,11 +32,12 @@ public class RuleTests
     }
 
     [Fact]
-    public void BeamAboveTheGroundFallsAndLoses()
+    public void BeamAboveTheGroundDriftsInTheWindFallsAndLoses()
     {
         var output = Run(NewWorld + "; " + Beam + "; aim 0 2 0; press; aim 2 2 0; press; press; click play; wait 3; show");
         Assert.Contains("Text TextPopUp: Pas de chance. Recommence", Lines(output, "Text TextPopUp"));
         Assert.Contains(Positions(output, "Beam"), b => b.Y < -1);
+        Assert.Contains(Positions(output, "Beam"), b => b.X != 1 || b.Z != 0);
     }
 
     [Fact]
