@@ -121,7 +121,7 @@ namespace UnityEngine
             }
         }
 
-        private static T[] Widgets<T>() where T : Component =>
+        internal static T[] Widgets<T>() where T : Component =>
             objects.Where(o => o.Live).SelectMany(o => o.GetComponents<T>()).Where(c => !(c is Behaviour b) || b.enabled).ToArray();
 
         private static void Move(float dx, float dy)

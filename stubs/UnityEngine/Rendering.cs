@@ -121,12 +121,13 @@ namespace UnityEngine
         // At each physics step, each active zone pushes the particles of the active systems simulated in world space.
         internal static void Blow()
         {
-            var live = UnityPlayer.objects.Where(o => o.Live).SelectMany(o => o.components).ToArray();
-            foreach (var zone in live.OfType<WindZone>())
+            var systems = UnityPlayer.Widgets<ParticleSystem>().Where(p => p.simulationSpace == ParticleSystemSimulationSpace.World).ToArray();
+            foreach (var zone in UnityPlayer.Widgets<WindZone>())
             {
-                foreach (var system in live.OfType<ParticleSystem>().Where(p => p.simulationSpace == ParticleSystemSimulationSpace.World))
+                var push = zone.transform.forward * zone.windMain * Time.fixedDeltaTime;
+                foreach (var system in systems)
                 {
-                    system.Push(zone.transform.forward * zone.windMain * Time.fixedDeltaTime);
+                    system.Push(push);
                 }
             }
         }
