@@ -78,8 +78,8 @@ public abstract class BuildComponent : MonoBehaviour
                 CollisionWithJoint();
             }
             collision = null;
-            hasCollided = false;
         }
+        hasCollided = false;
     }
 
     void Update()
@@ -100,14 +100,14 @@ public abstract class BuildComponent : MonoBehaviour
 
 
                 // si buildTime de this > buildTime de collider : collision = la nouvelle collision
-                // Sinon c'est l'autre composant qui va s'occuper du traitement
+                // Sinon c'est l'autre composant qui va s'occuper du traitement, à son propre appel
                 if (buildTime > buildCol.buildTime)
                 {
                     collision = col;
                 }
                 else
                 {
-                    buildCol.collision = col;
+                    buildCol.hasCollided = false;
                 }
             }
 

@@ -17,6 +17,10 @@ public class RuleTests
         var output = Run(NewWorld + "; click right; " + Beam + "; aim 2 0 0; press; aim 2 0 2; press; press; aim 0 0 0; press; aim 4 0 0; press; press; wait 0.2; aim 0 0 0; press; aim 2 0 0; press; press; wait 0.2; show");
         Assert.Equal(new[] { new Vector(2, 0, 1), new Vector(3, 0, 0), new Vector(1, 0, 0) }, Positions(output, "Beam"));
         Assert.Equal(4, Lines(output, "Joint ").Length);
+
+        // The older beam of a removed pair still splits at a new joint.
+        var older = Run(NewWorld + "; click right; " + Beam + "; aim 0 0 0; press; aim 4 0 0; press; press; aim 0 0 0; press; aim 4 0 0; press; press; wait 0.2; aim 2 0 0; press; aim 2 0 2; press; press; wait 0.2; show");
+        Assert.Equal(new[] { new Vector(2, 0, 1), new Vector(3, 0, 0), new Vector(1, 0, 0) }, Positions(older, "Beam"));
     }
 
     [Fact]
@@ -25,6 +29,10 @@ public class RuleTests
         var cable = Run(NewWorld + "; " + Beam + "; aim 0 0 0; press; aim 2 0 2; press; press; click ToolsPanel; click cable; aim 2 0 0; press; aim 0 0 2; press; press; wait 0.3; show");
         Assert.Empty(Lines(cable, "Cable"));
         Assert.Single(Lines(cable, "Beam "));
+
+        var beam = Run(NewWorld + "; click right; click ToolsPanel; click cable; aim 0 0 0; press; aim 4 0 2; press; wait 0.2; " + Beam + "; aim 2 0 0; press; aim 2 0 2; press; press; wait 0.3; show");
+        Assert.Empty(Lines(beam, "Cable"));
+        Assert.Single(Lines(beam, "Beam "));
 
         var walls = Run(NewWorld + "; " + Square + "; " + WallTool + "; wait 0.1; click ToolsPanel; click wall; aim 2 0 2; press; aim 0 0 2; press; aim 0 0 0; press; wait 0.3; show");
         Assert.Single(Lines(walls, "Wall"));
