@@ -31,11 +31,12 @@ public class TestingState : PlayerState
     public override void Enter()
     {
         UIManager.Instance.HideATH();
-        trueTerrain = GameObject.FindGameObjectWithTag("Terrain");
+        trueTerrain = GameManager.Instance.World.transform.Find("Terrain").gameObject;
         trueTerrain.SetActive(false);
 
-        ggrid = GameObject.Find("Cube Grid");
+        ggrid = GameManager.Instance.Grid.gameObject;
 
+        Object.Destroy(testTerrain);
         testTerrain = Object.Instantiate(trueTerrain);
         ggrid.SetActive(false);
         testTerrain.SetActive(true);
@@ -72,7 +73,7 @@ public class TestingState : PlayerState
         PopUpGestion.mat = true;
         PopUpGestion.once = false;
         Time.timeScale = 1f;
-        Time.fixedDeltaTime = Time.deltaTime;
+        Time.fixedDeltaTime = 0.02f;
 
     }
 
@@ -134,8 +135,8 @@ public class TestingState : PlayerState
     public void BackInTime()
     {
         this.Enter();
-        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.localPosition = winPoseP;
-        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.localRotation = winPoseR;
+        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.position = winPoseP;
+        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.rotation = winPoseR;
         this.OPC.SlowMo();
         UIManager.Instance.ToggleTime();
     }
@@ -167,7 +168,7 @@ public class TestingState : PlayerState
     
     private float ClosenessToLast(Dictionary<GameObject,Vector3> positions, Dictionary<GameObject, Quaternion> rotations, int joints)
     {
-        if (joints < lastJoints)
+        if (joints > lastJoints)
         {
             return 0f;
         }
@@ -176,7 +177,7 @@ public class TestingState : PlayerState
         
         foreach (var key in positions.Keys)
         {
-            if ((-positions[key] + lastPositions[key] * 1.04f).magnitude>ResourceManager.Instance.JointRadius)
+            if ((-positions[key] + lastPositions[key]).magnitude>ResourceManager.Instance.JointRadius * 1.04f)
             {
                 res -= 1f / positions.Keys.Count;
             }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -47,6 +48,9 @@ namespace UnityEngine
         public Vector3 forward => rotation * Vector3.forward;
 
         public Transform GetChild(int index) => children[index];
+
+        // The child of that name, active or not.
+        public Transform Find(string name) => children.FirstOrDefault(c => c.gameObject.name == name);
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 

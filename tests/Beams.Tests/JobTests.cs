@@ -122,6 +122,10 @@ public class JobTests
         Assert.Contains("Text beamsText: Barres : 1", Lines(shows[1], "Text beamsText"));
         Assert.Contains("Text TextPopUp: C'est réussi", Lines(shows[1], "Text TextPopUp"));
         Assert.Equal(new Vector(0, 1, 0), Positions(shows[1], "Beam").Single());
+
+        // Still far from the origin, over the limit typed in the pause panel.
+        var far = Run("type x 10; " + NewWorld + "; click ToolsPanel; click beam; aim 10 0 0; press; aim 10 2 0; press; aim 10 2 2; press; press; click pause; type maxBeams 1; click pause; click play; wait 11; show");
+        Assert.Contains("Text TextPopUp: Cela tient mais avec trop de matériaux", Lines(far, "Text TextPopUp"));
     }
 
     [Fact]
