@@ -66,7 +66,7 @@ public class BuildingWallState : BuildingState
             }
             else
             {
-                if (C.magnitude < 1e6)
+                if (C.magnitude < 1e6 && BuildHelper.Instance().SphereAtPosition(C) != target)
                 {
                     BuildHelper.Instance().SphereAtPosition(C).gameObject.GetComponentInChildren<Outline>().enabled = false;
                 }

@@ -88,6 +88,7 @@ public class CameraHandler : MonoBehaviour
                 float x1 = UnityEngine.Input.GetTouch(0).deltaPosition.x * cameraSpeedXTouch;
                 float y1 = UnityEngine.Input.GetTouch(0).deltaPosition.y * cameraSpeedYTouch;
                 RotateCamera(x1, y1);
+                wasZoomingLastFrame = false;
                 break;
             case 2:
                 // Zoom + déplacement de la caméra

@@ -300,8 +300,8 @@ public class UIManager : MonoBehaviour
         ExpandButton.Add(back.gameObject);
         scaleArrow.Add(left.gameObject.transform.localScale);
         scaleArrow.Add(right.gameObject.transform.localScale);
-        scaleArrow.Add(back.gameObject.transform.localScale);
         scaleArrow.Add(forward.gameObject.transform.localScale);
+        scaleArrow.Add(back.gameObject.transform.localScale);
     }
 
 
@@ -489,6 +489,7 @@ public class UIManager : MonoBehaviour
             scoreImage.color = Color.green;
             PopUpGestion.Win();
         }
+        check = score >= 1.0f;
     }
 
     public void SaveMap()
