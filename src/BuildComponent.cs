@@ -52,8 +52,8 @@ public abstract class BuildComponent : MonoBehaviour
 
     public void Start()
     {
-        var test = GameObject.FindGameObjectWithTag("Terrain");
-        transform.SetParent(test.transform, true);
+        var terrain = GameObject.FindGameObjectWithTag("Terrain");
+        transform.SetParent(terrain.transform, true);
         gameObject.GetComponent<BoxCollider>().size = colliderScale;
         gameObject.transform.GetChild(0).localScale = renderScale;
         buildTime = Time.time;

@@ -28,9 +28,9 @@ public class BuildingBeamState : BuildingState
     {
         if (IsTargetSnapped())
         {
-            Vector3 maxTarget = GameManager.Instance.Snap(target.transform.position);
+            Vector3 snappedTarget = GameManager.Instance.Snap(target.transform.position);
             //On fait le calcul de création de la poutre que si on a une solution créable de placer la poutre
-            GameObject spawned = BuildHelper.Instance().InstanciateBuildComponent(from, maxTarget, ResourceManager.Instance.BeamPrefab);
+            GameObject spawned = BuildHelper.Instance().InstanciateBuildComponent(from, snappedTarget, ResourceManager.Instance.BeamPrefab);
             Exit();
             Enter();
             return (spawned == null);
@@ -48,8 +48,8 @@ public class BuildingBeamState : BuildingState
         GameObject.Destroy(hBInstance);
         if (target != null)
         {
-            Vector3 maxTarget = GameManager.Instance.Snap(target.transform.position);
-            hBInstance = BuildHelper.Instance().ProceduralBuildComponent(ResourceManager.Instance.HollowBeamPrefab, from, maxTarget);
+            Vector3 snappedTarget = GameManager.Instance.Snap(target.transform.position);
+            hBInstance = BuildHelper.Instance().ProceduralBuildComponent(ResourceManager.Instance.HollowBeamPrefab, from, snappedTarget);
         }
     }
 }

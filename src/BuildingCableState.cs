@@ -29,8 +29,8 @@ public class BuildingCableState : BuildingState
     {
         if (IsTargetSnapped())
         {
-            Vector3 maxTarget = GameManager.Instance.Snap(target.transform.position);
-            BuildHelper.Instance().InstanciateBuildComponent(from, maxTarget, ResourceManager.Instance.CablePrefab);
+            Vector3 snappedTarget = GameManager.Instance.Snap(target.transform.position);
+            BuildHelper.Instance().InstanciateBuildComponent(from, snappedTarget, ResourceManager.Instance.CablePrefab);
             Exit();
             Enter();
             return true;
@@ -48,8 +48,8 @@ public class BuildingCableState : BuildingState
         GameObject.Destroy(hBInstance);
         if (target != null)
         {
-            Vector3 maxTarget = GameManager.Instance.Snap(target.transform.position);
-            hBInstance = BuildHelper.Instance().ProceduralBuildComponent(ResourceManager.Instance.HollowCablePrefab, from, maxTarget);
+            Vector3 snappedTarget = GameManager.Instance.Snap(target.transform.position);
+            hBInstance = BuildHelper.Instance().ProceduralBuildComponent(ResourceManager.Instance.HollowCablePrefab, from, snappedTarget);
         }
     }
 }

@@ -15,13 +15,13 @@ public class Cable : BuildComponent
         
         Vector3 posNotJoint = posA + diff * ResourceManager.Instance.JointRadius / 2;
 
-        var boxCollider = gameObject.GetComponent<BoxCollider>().size;
-        boxCollider.y = l;
-        gameObject.GetComponent<BoxCollider>().size = boxCollider;
+        var colliderSize = gameObject.GetComponent<BoxCollider>().size;
+        colliderSize.y = l;
+        gameObject.GetComponent<BoxCollider>().size = colliderSize;
 
-        var cube = gameObject.transform.GetChild(0).localScale;
-        cube.y = l;
-        gameObject.transform.GetChild(0).localScale = cube;
+        var cubeScale = gameObject.transform.GetChild(0).localScale;
+        cubeScale.y = l;
+        gameObject.transform.GetChild(0).localScale = cubeScale;
 
         Vector3 topPosition = posNotJoint;
         Vector3 bottomPosition = posNotJoint + l * diff;

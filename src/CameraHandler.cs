@@ -92,27 +92,27 @@ public class CameraHandler : MonoBehaviour
                 break;
             case 2:
                 // Zoom + déplacement de la caméra
-                Vector2[] touchZeroPos = { UnityEngine.Input.GetTouch(0).position,
+                Vector2[] touchPositions = { UnityEngine.Input.GetTouch(0).position,
                                                    UnityEngine.Input.GetTouch(1).position};
                 if (!wasZoomingLastFrame)
                 {
-                    lastZoomPositions = touchZeroPos;
+                    lastZoomPositions = touchPositions;
                     wasZoomingLastFrame = true;
                 }
                 else
                 {
                     // On calcule la distance entre les doigts et on la compare à la frame d'avant pour
                     // savoir si on rapproche ou on écarte les doigts -> zoom ou dézoom
-                    var distEntreDoigt = Vector2.Distance(touchZeroPos[0], touchZeroPos[1]);
+                    var distEntreDoigt = Vector2.Distance(touchPositions[0], touchPositions[1]);
                     var lastDistEntreDoigt = Vector2.Distance(lastZoomPositions[0], lastZoomPositions[1]);
                     var offset = distEntreDoigt - lastDistEntreDoigt;
                     ZoomCamera(offset, ZoomSpeedTouch);
                     // On calcule ensuite le déplacement des deux doigts de la frame d'avant et de la frame
                     // actuelle pour savoir dans quel sens et de combien translater la caméra
-                    var lastDist = (lastZoomPositions[0] + lastZoomPositions[1]) / 2;
-                    var dist = (touchZeroPos[0] + touchZeroPos[1]) / 2;
-                    OffsetCamera(new Vector2[] { lastDist * cameraMoveTouch, dist * cameraMoveTouch });
-                    lastZoomPositions = touchZeroPos; 
+                    var lastMiddle = (lastZoomPositions[0] + lastZoomPositions[1]) / 2;
+                    var middle = (touchPositions[0] + touchPositions[1]) / 2;
+                    OffsetCamera(new Vector2[] { lastMiddle * cameraMoveTouch, middle * cameraMoveTouch });
+                    lastZoomPositions = touchPositions; 
                 }
                 break;
             default:
@@ -191,13 +191,13 @@ public class CameraHandler : MonoBehaviour
             // comme pour les collisions, on projete une distance de profondeur dans l'espace à
             // l'écran pour savoir de combien se décaler
             var worldPosition = cam.ScreenToWorldPoint(new Vector3(speed[0].x, speed[0].y, cam.nearClipPlane));
-            var worldPosition2 = (cam.ScreenToWorldPoint(new Vector3(speed[1].x, speed[1].y, cam.nearClipPlane))) - worldPosition;
-            worldPosition2.x = 0;
-            worldPosition2.z = 0;
+            var worldOffset = (cam.ScreenToWorldPoint(new Vector3(speed[1].x, speed[1].y, cam.nearClipPlane))) - worldPosition;
+            worldOffset.x = 0;
+            worldOffset.z = 0;
             // On empèche l'élevation du centre en dessous de 0 sur l'axe vertical
             // (pour éviter bizaare résultat de caméra)
-			if ((transform.parent.position - worldPosition2).y >= 0)
-                transform.parent.position -= worldPosition2;
+			if ((transform.parent.position - worldOffset).y >= 0)
+                transform.parent.position -= worldOffset;
             // On rotate avec 0 en paramètre pour recalculer la valeur de theta pour la nouvelle valeur de Y
             RotateCamera(0, 0);
         }

@@ -119,8 +119,8 @@ public class Connector : MonoBehaviour
 
     private void Disconnect(GameObject beam)
     {
-        var characterJoints = gameObject.GetComponents<Joint>();
-        foreach (Joint j in characterJoints)
+        var joints = gameObject.GetComponents<Joint>();
+        foreach (Joint j in joints)
         {
             if (j && j.connectedBody)
             {

@@ -75,8 +75,8 @@ public class Request : MonoBehaviour
 
     public void SendRequest()
     {
-        string re = "http://" + urlText.text+":8079/Share";
-            SendGetRequest(re);
+        string url = "http://" + urlText.text+":8079/Share";
+            SendGetRequest(url);
     }
 
     private void WriteData(string streamFile)

@@ -7,7 +7,7 @@ public class TestingState : PlayerState
 
     private bool stable= true; 
     private GameObject trueTerrain;
-    private GameObject ggrid;
+    private GameObject grid;
     private GameObject testTerrain;
     
     private OrbitalPlayerController OPC = new OrbitalPlayerController();
@@ -20,8 +20,8 @@ public class TestingState : PlayerState
     private ParticleSystem Break;
     private bool once = false;
 
-    private Vector3 winPoseP;
-    private Quaternion winPoseR;
+    private Vector3 windPosition;
+    private Quaternion windRotation;
     
     
     public TestingState() : base()
@@ -34,11 +34,11 @@ public class TestingState : PlayerState
         trueTerrain = GameManager.Instance.World.transform.Find("Terrain").gameObject;
         trueTerrain.SetActive(false);
 
-        ggrid = GameManager.Instance.Grid.gameObject;
+        grid = GameManager.Instance.Grid.gameObject;
 
         Object.Destroy(testTerrain);
         testTerrain = Object.Instantiate(trueTerrain);
-        ggrid.SetActive(false);
+        grid.SetActive(false);
         testTerrain.SetActive(true);
         SetAllKinematic(false);
 
@@ -49,8 +49,8 @@ public class TestingState : PlayerState
         UIManager.Instance.SetScore(0);
         UIManager.Instance.RefreshConstraints(testTerrain);
         BuildHelper.playing = true;
-        winPoseP = testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.position;
-        winPoseR = testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.rotation;
+        windPosition = testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.position;
+        windRotation = testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.rotation;
     }
 
     public override void Exit()
@@ -65,7 +65,7 @@ public class TestingState : PlayerState
             trueTerrain.SetActive(true);
         }
 
-        ggrid.SetActive(true);
+        grid.SetActive(true);
 
         BuildHelper.playing = false;
         once = false;
@@ -135,8 +135,8 @@ public class TestingState : PlayerState
     public void BackInTime()
     {
         this.Enter();
-        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.position = winPoseP;
-        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.rotation = winPoseR;
+        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.position = windPosition;
+        testTerrain.GetComponentInChildren<WindZone>().gameObject.transform.rotation = windRotation;
         this.OPC.SlowMo();
         UIManager.Instance.ToggleTime();
     }

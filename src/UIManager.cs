@@ -83,8 +83,8 @@ public class UIManager : MonoBehaviour
     public List<GameObject> ExpandButton => expandButton;
 
     private bool alreadyFail;
-    private bool check = false;
-    private bool SetPosition = false;
+    private bool validated = false;
+    private bool basePositionSet = false;
     private bool worldGen = false;
 
     private Vector3 posReset;
@@ -364,9 +364,9 @@ public class UIManager : MonoBehaviour
                 GameManager.Instance.StepSize);
         }
         
-        if (worldGen && GameManager.Instance.Camera.transform.position != PosBase && Player.transform.rotation != PoseBaseRot && !SetPosition)
+        if (worldGen && GameManager.Instance.Camera.transform.position != PosBase && Player.transform.rotation != PoseBaseRot && !basePositionSet)
         {
-            SetPosition = true;
+            basePositionSet = true;
             PosBase = GameManager.Instance.Camera.transform.position;
             PoseBaseRot = Player.transform.rotation;
             poseBaseZoom = CameraHandler.Instance.Cam.transform.localPosition;
@@ -484,12 +484,12 @@ public class UIManager : MonoBehaviour
     public void SetScore(float score)
     {
         scoreImage.fillAmount = score;
-        if (score >= 1.0f && !check)
+        if (score >= 1.0f && !validated)
         {
             scoreImage.color = Color.green;
             PopUpGestion.Win();
         }
-        check = score >= 1.0f;
+        validated = score >= 1.0f;
     }
 
     public void SaveMap()

@@ -69,8 +69,8 @@ public class Wall : MonoBehaviour
 			} else if (col.gameObject.tag.Equals ("Cable")) {
 				BuildHelper.Instance ().DeleteWall (this.gameObject);
 			} else if (col.gameObject.tag.Equals ("Wall")) {
-				Wall non_collided = col.gameObject.GetComponent<Wall> ();
-				if (this.BuildTime > non_collided.BuildTime) {
+				Wall other = col.gameObject.GetComponent<Wall> ();
+				if (this.BuildTime > other.BuildTime) {
 					BuildHelper.Instance ().DeleteWall (col.gameObject);
 				}
 			}
