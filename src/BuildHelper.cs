@@ -78,7 +78,7 @@ public class BuildHelper : ScriptableObject
         r.isKinematic = true;
         r.mass = .01f;
 
-        MeshCollider col = result.AddComponent<MeshCollider>() as MeshCollider;
+        MeshCollider col = result.AddComponent<MeshCollider>();
 
         col.convex = false;
 
@@ -186,7 +186,7 @@ public class BuildHelper : ScriptableObject
         r.isKinematic = true;
         r.mass = 20e-3f;
 
-        MeshCollider col = result.AddComponent<MeshCollider>() as MeshCollider;
+        MeshCollider col = result.AddComponent<MeshCollider>();
 
         col.convex = true;
 
@@ -268,7 +268,7 @@ public class BuildHelper : ScriptableObject
 
         if (candidates.Count == 1)
         {
-            Vector3 d = candidates.ToArray()[0];
+            Vector3 d = candidates[0];
             Vector3[] corners = new Vector3[] { a, b, c, d };
 
             if (Planar(corners))
@@ -480,7 +480,7 @@ public class BuildHelper : ScriptableObject
         // point entre Left et Right
         for(int i = 0; i < pointsInArc; i++)
         {
-            Vector3 unit_dir = ((float)i * R + (float)(pointsInArc - i) * L).normalized;
+            Vector3 unit_dir = (i * R + (pointsInArc - i) * L).normalized;
 
             // Centre du mur est là où il faut le joint
             Vector3 pos_new_sphere = from + unit_dir * (jointWidth / 2);

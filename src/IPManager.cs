@@ -16,10 +16,7 @@ public class IPManager
 
         foreach (NetworkInterface item in NetworkInterface.GetAllNetworkInterfaces())
         {
-            NetworkInterfaceType _type1 = NetworkInterfaceType.Wireless80211;
-            NetworkInterfaceType _type2 = NetworkInterfaceType.Ethernet;
-
-            if (item.NetworkInterfaceType == _type1 || item.NetworkInterfaceType == _type2)
+            if (item.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 || item.NetworkInterfaceType == NetworkInterfaceType.Ethernet)
             {
                 if (item.OperationalStatus == OperationalStatus.Up)
                 {

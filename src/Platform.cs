@@ -23,7 +23,7 @@ public class Platform : MonoBehaviour {
             transform.localScale = new Vector3(l, l, l) / 2.0f;
 
             // Fog
-            RenderSettings.fogDensity = (float)0.8 / l * baseFogDensity;
+            RenderSettings.fogDensity = 0.8f / l * baseFogDensity;
 
             // Update player position
 

@@ -79,16 +79,15 @@ public class Request : MonoBehaviour
             SendGetRequest(url);
     }
 
-    private void WriteData(string streamFile)
+    private void WriteData(string contents)
 
     {
-        string stream = streamFile;
-        Debug.Log(stream);
+        Debug.Log(contents);
         using (FileStream fs = new FileStream(Application.dataPath + "/Save/" + fileName.text + ".json", FileMode.Create))
         using (StreamWriter writer = new StreamWriter(fs))
         {
             
-            writer.Write(stream);
+            writer.Write(contents);
             
         }
     }

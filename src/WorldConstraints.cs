@@ -94,7 +94,7 @@ public class WorldConstraints : MonoBehaviour
     public int[] BeamConstraint(GameObject terrain)        //Method to check wether the terrain has the maximun elements or not
     {
         int actualBeamsOnTerrain = terrain.GetComponentsInChildren<Beam>().Length;                   //Total elements on the terrain
-        bool respectsConstraint = (MaxBeams <= 0 || MaxBeams + UIManager.actualBeam >= actualBeamsOnTerrain) ? true : false;       //Checks if the screen terrain is constraint or not, if it is a -1 input the respects is always true
+        bool respectsConstraint = MaxBeams <= 0 || MaxBeams + UIManager.actualBeam >= actualBeamsOnTerrain;       //Checks if the screen terrain is constraint or not, if it is a -1 input the respects is always true
 
         return new int[] { actualBeamsOnTerrain, MaxBeams, (respectsConstraint) ? 1 : 0 };      //returns the information in an integer array
     }
@@ -102,7 +102,7 @@ public class WorldConstraints : MonoBehaviour
     public int[] WallConstraint(GameObject terrain)        //Method to check wether the terrain has the maximun elements or not
     {
         int actualWallsOnTerrain = terrain.GetComponentsInChildren<Wall>().Length;                   //Total elements on the terrain
-        bool respectsConstraint = (MaxWalls <= 0 || MaxWalls + UIManager.actualWall >= actualWallsOnTerrain) ? true : false;       //Checks if the screen terrain is constraint or not, if it is a -1 input the respects is always true
+        bool respectsConstraint = MaxWalls <= 0 || MaxWalls + UIManager.actualWall >= actualWallsOnTerrain;       //Checks if the screen terrain is constraint or not, if it is a -1 input the respects is always true
 
         return new int[] { actualWallsOnTerrain, MaxWalls, (respectsConstraint) ? 1 : 0 };     //returns the information in an integer array
     }
@@ -110,7 +110,7 @@ public class WorldConstraints : MonoBehaviour
     public int[] CableConstraint(GameObject terrain)        //Method to check wether the terrain has the maximun elements or not
     {
         int actualCablesOnTerrain = terrain.GetComponentsInChildren<Cable>().Length;                 //Total elements on the terrain
-        bool respectsConstraint = (MaxCables <= 0 || MaxCables + UIManager.actualCable >= actualCablesOnTerrain) ? true : false;     //Checks if the screen terrain is constraint or not, if it is a -1 input the respects is always true
+        bool respectsConstraint = MaxCables <= 0 || MaxCables + UIManager.actualCable >= actualCablesOnTerrain;     //Checks if the screen terrain is constraint or not, if it is a -1 input the respects is always true
 
         return new int[] { actualCablesOnTerrain, MaxCables, (respectsConstraint) ? 1 : 0 };       //returns the information in an integer array
     }

@@ -334,7 +334,7 @@ public class BuildComponentData
         this.id = b.GetInstanceID();    //Saves the instanceID of the prefab, helps to relinks the instance
         this.pos = b.transform.position;    //position of the component
         this.rot = b.transform.rotation;    //rotation of the component
-        this.yScale = b.GetComponent<BoxCollider>().size.y * 1;     //cause of the bugs while instatiated, the scale must be saved asw welll
+        this.yScale = b.GetComponent<BoxCollider>().size.y;     //cause of the bugs while instatiated, the scale must be saved asw welll
         
         this.isBeam = (b.GetComponent<Beam>() != null);     //check if the component is a beam or a cable
     }
