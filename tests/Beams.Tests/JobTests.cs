@@ -5,7 +5,7 @@ using static Beams.Tests.Play;
 
 namespace Beams.Tests;
 
-// GAME.md's jobs, played from the start program as a player would.
+// The game's jobs, played from the start program as a player would.
 public class JobTests
 {
     internal const string Square = "click ToolsPanel; click beam; aim 0 0 0; press; aim 2 0 0; press; aim 2 0 2; press; aim 0 0 2; press; aim 0 0 0; press; press; wait 0.1";

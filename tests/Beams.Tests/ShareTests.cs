@@ -6,8 +6,8 @@ using static Beams.Tests.Play;
 
 namespace Beams.Tests;
 
-// Job 15: a world saved, sent to the ShareServer, downloaded by another game under another name and loaded;
-// an unreachable host logs the error and writes nothing. Job 21: IPManager.GetIP.
+// Sharing: a world saved, sent to the ShareServer, downloaded by another game under another name and loaded;
+// an unreachable host logs the error and writes nothing. This machine's address: IPManager.GetIP.
 public class ShareTests
 {
     private static string[] Parts(string output) => Lines(output, "Marker ").Concat(Lines(output, "Joint ")).Concat(Lines(output, "Beam ")).ToArray();
